@@ -119,12 +119,11 @@ public class Audio_Manager : MonoBehaviour
     //----------------------------------------------------
     private void InitBackGroundMusic ()
     {
-        // Without this, muting sound effects through the listener would also silence the light
-        // music.
+        // Without this, muting sound effects through the listener would also silence the music.
         LightMusic_Audio.ignoreListenerVolume = true;
         LightMusic_Audio.Play();
 
-        IntenseMusic_Audio.ignoreListenerPause = true;
+        IntenseMusic_Audio.ignoreListenerVolume = true;
     }
 
     public void SetBackGroundMusicVolume (float value)
@@ -135,8 +134,9 @@ public class Audio_Manager : MonoBehaviour
 
     public void LightMusic ()
     {
-        // Change back to light music only when you are switching
+        // Change back to light music only once after each switch to the intense one
         if (!didChangeMusic) return;
+        didChangeMusic = false;
 
         // Stops any crossfade still running so two fades do not act on the same source at once.
         LightMusic_Audio.DOKill();
@@ -158,8 +158,8 @@ public class Audio_Manager : MonoBehaviour
         from.DOFade(0, 1).OnComplete(() => { from.Stop(); });
         to.volume   = 0;
         // A one-second crossfade: the old track fades to 0 and stops, and the new one rises to
-        // backgroundMusicVolume.
-        to.DOFade(backgroundMusicVolume, 1);
+        // backgroundMusicVolume, or stays at 0 with music off in settings.
+        to.DOFade(PlayerPrefs_Settings.LoadMusicSetUp() ? backgroundMusicVolume : 0, 1);
         to.Play();
     }
 }
