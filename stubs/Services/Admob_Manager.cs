@@ -16,6 +16,12 @@ public class Admob_Manager : MonoBehaviour
         ui_Manager              = GameObject.FindWithTag("Ui_Manager").GetComponent<Ui_Manager>();
     }
 
+    private void Start()
+    {
+        // The banner loads at launch, and its loaded callback asks the game to show it (not once ads are removed).
+        ui_Manager.ShowBanner();
+    }
+
     public void RequestInterstitial ()
     {
         interstitialLoaded = hasFill;
