@@ -45,9 +45,9 @@ public static class GameScene
 
         PackagesManager packages = Add<PackagesManager>("PackagesManager");
         packages.whichStore = App_Stores.Google;
-        packages.GoogleUrlRate = "market://details?id=com.samplegamestudio.colorball";
+        packages.GoogleUrlRate = "market://details?id=com.samplegamestudio.game";
         packages.IOSUrlRate = "itms-apps://itunes.apple.com/app/id000000000";
-        packages.AmazonUrlRate = "amzn://apps/android?p=com.samplegamestudio.colorball";
+        packages.AmazonUrlRate = "amzn://apps/android?p=com.samplegamestudio.game";
 
         GameObject ball = BallPrefab();
         PlayerPrefs_Players players = Add<PlayerPrefs_Players>("PlayerPrefs_Players");
