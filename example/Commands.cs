@@ -38,8 +38,8 @@ public static class Commands
     /// <summary>A touch and release: pointer down on the touch panel.</summary>
     public static string Tap()
     {
-        InputManager touch = Shown<InputManager>().FirstOrDefault();
-        if (touch == null) return "The touch panel is hidden";
+        InputManager touch = TouchPanel();
+        if (touch == null) return "The touch panel is hidden or covered by a screen";
         Send(() => touch.OnPointerDown(Pointer(300)));
         return "";
     }
@@ -47,8 +47,8 @@ public static class Commands
     /// <summary>A touch that slides sideways by that many pixels over several frames, then lifts.</summary>
     public static string Drag(float pixels)
     {
-        InputManager touch = Shown<InputManager>().FirstOrDefault();
-        if (touch == null) return "The touch panel is hidden";
+        InputManager touch = TouchPanel();
+        if (touch == null) return "The touch panel is hidden or covered by a screen";
         const float x = 300;
         Send(() => touch.OnPointerDown(Pointer(x)));
         Send(() => touch.OnBeginDrag(Pointer(x)));
@@ -151,6 +151,10 @@ public static class Commands
         }
         return true;
     }
+
+    // The touch panel lies under the screens, whose full-screen backgrounds take the touches even while faded out.
+    private static InputManager TouchPanel() =>
+        Shown<Image>().Any(i => i.GetComponent<CanvasGroup>() != null && i.GetComponent<Button>() == null) ? null : Shown<InputManager>().FirstOrDefault();
 
     private static IEnumerable<T> Shown<T>() where T : Component =>
         SceneLoop.Objects.Where(go => go.activeInHierarchy).Select(go => go.GetComponent<T>()).Where(c => c != null);

@@ -95,6 +95,11 @@ public static class GameScene
         ui.tutorial_Gui.thisPanel.SetActive(false);
         ui.animation_Gui = Panel(new Animation_Gui(), canvas);
         ui.loading_Gui = Panel(new Loading_Gui { Loading_Delay = 1 }, canvas);
+        // Full-screen backgrounds: these screens take the touches, even while faded out.
+        foreach (GameObject screen in new[] { ui.settings_Gui.thisPanel, ui.pause_Gui.thisPanel, ui.gameOver_Gui.thisPanel, ui.animation_Gui.thisPanel, ui.loading_Gui.thisPanel })
+        {
+            screen.AddComponent<Image>();
+        }
 
         // The shop: the preview of the selected ball, and the templates SetUpShop copies into the scroll view.
         ShopMovement preview = Add<ShopMovement>("ShopPreview");
@@ -106,7 +111,7 @@ public static class GameScene
         preview.movementSpeed = 5; preview.radious = 0.5f; preview.targetX = 1; preview.targetTime = 1; preview.ease = Ease.Linear;
 
         Shop_Gui shop = new Shop_Gui { shopMesh = preview.mesh, rewardSocialMedia = 25, failBuyStart = Color.white, failBuyTarget = new Color(1, 0, 0) };
-        GameObject shopPanel = UI("Shop_Gui", canvas, typeof(CanvasGroup));
+        GameObject shopPanel = UI("Shop_Gui", canvas, typeof(CanvasGroup), typeof(Image));
         shop.scrollView = Rect(UI("ScrollView", shopPanel.transform), 0, 0, 900, 1000);
         GameObject template = UI("btn1_Row1", shop.scrollView, typeof(Button), typeof(Image));
         UI("Ball", template.transform, typeof(Image));

@@ -253,6 +253,7 @@ public class Ui_Manager : MonoBehaviour
         PlayerPrefs.Save();
 
         SetPremiumButton_Purchase();
+        HideBanner();
     }
 
     public void UnlockAllPlayers(bool playSound)
