@@ -83,4 +83,14 @@ public abstract class GameTest : IDisposable
     }
 
     protected static bool Shown(GameObject go) => go.activeInHierarchy;
+
+    /// <summary>What the stand-ins print (the ads shown, the services opened) meanwhile.</summary>
+    protected static string Printed(Action play)
+    {
+        TextWriter console = Console.Out;
+        StringWriter printed = new StringWriter();
+        Console.SetOut(printed);
+        try { play(); } finally { Console.SetOut(console); }
+        return printed.ToString();
+    }
 }

@@ -44,15 +44,6 @@ public class MenuTests : GameTest
         Die();
     }
 
-    // What the services stand-in prints.
-    private static string Printed(System.Action action)
-    {
-        TextWriter console = System.Console.Out;
-        StringWriter output = new StringWriter();
-        System.Console.SetOut(output);
-        try { action(); } finally { System.Console.SetOut(console); }
-        return output.ToString();
-    }
 
     private Transform ShopButton(string ball) => ui.shop_Gui.ShopButtons.First(b => b.name == "Button " + ball).transform;
 

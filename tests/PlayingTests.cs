@@ -15,15 +15,6 @@ public class PlayingTests : GameTest
         Wait(1.2f);
     }
 
-    // What the stand-ins print (the ads shown) meanwhile.
-    private static string Printed(System.Action play)
-    {
-        System.IO.TextWriter console = System.Console.Out;
-        System.IO.StringWriter printed = new System.IO.StringWriter();
-        System.Console.SetOut(printed);
-        try { play(); } finally { System.Console.SetOut(console); }
-        return printed.ToString();
-    }
 
     private static void Until(System.Func<bool> done)
     {
