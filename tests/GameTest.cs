@@ -26,10 +26,11 @@ public abstract class GameTest : IDisposable
         File.Delete(prefsFile);
     }
 
-    /// <summary>Builds and loads the scene and lets the loading screen end.</summary>
-    protected Ui_Manager Launch()
+    /// <summary>Builds the scene (adjusted before it wakes, where set is given), loads it and lets the loading screen end.</summary>
+    protected Ui_Manager Launch(Action<Ui_Manager> set = null)
     {
         ui = GameScene.Build();
+        set?.Invoke(ui);
         SceneLoop.Load();
         SceneLoop.Run(1.2f);
         return ui;

@@ -11,14 +11,6 @@ public class MenuTests : GameTest
 {
     private const string Facebook = "https://www.facebook.com/samplegamestudio/", Twitter = "https://twitter.com/samplegamestudio/";
 
-    private void LaunchOn(App_Stores store)
-    {
-        ui = GameScene.Build();
-        ui.packagesManager.whichStore = store;
-        SceneLoop.Load();
-        Wait(1.2f);
-    }
-
     // Quits as Unity does (saving prefs) and launches again.
     private void Relaunch()
     {
@@ -372,7 +364,7 @@ public class MenuTests : GameTest
         Assert.True(PlayerPrefs_Saves.LoadCanShowAds());
 
         SceneLoop.Clear();
-        LaunchOn(App_Stores.IOS);
+        Launch(ui => ui.packagesManager.whichStore = App_Stores.IOS);
         ui.inAppManager.MarkPaid(InAppManager.NoAdsId);
         Open("shop_Btn");
         Do("press restorePurchases_Btn");
@@ -382,7 +374,7 @@ public class MenuTests : GameTest
     [Fact]
     public void Services_NotAvailableDialogOnAmazon()
     {
-        LaunchOn(App_Stores.Amazon);
+        Launch(ui => ui.packagesManager.whichStore = App_Stores.Amazon);
         string printed = Printed(() => Do("press achievements_Btn"));
         Assert.Equal("Not Available !", NPBinding.UI.OpenTitle);
         Do("answer Ok");

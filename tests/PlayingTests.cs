@@ -6,16 +6,6 @@ using Xunit;
 
 public class PlayingTests : GameTest
 {
-    // Launch() with the scene adjusted before it wakes (an ad network without fill).
-    private void LaunchWith(System.Action<Ui_Manager> set)
-    {
-        ui = GameScene.Build();
-        set(ui);
-        SceneLoop.Load();
-        Wait(1.2f);
-    }
-
-
     private static void Until(System.Func<bool> done)
     {
         for (int i = 0; i < 900 && !done(); i++) SceneLoop.Step();
@@ -399,7 +389,7 @@ public class PlayingTests : GameTest
     public void Ads_Removed_NoInterstitialNoBannerAndRewardsWithoutVideo()
     {
         PlayerPrefs_Saves.SaveCanShowAds(false);
-        LaunchWith(ui => ui.unityAds_Manager.hasFill = ui.chartboost_Manager.hasFill = false);
+        Launch(ui => ui.unityAds_Manager.hasFill = ui.chartboost_Manager.hasFill = false);
         Assert.False(ui.admob_Manager.bannerShown);
         StartRun();
         Assert.DoesNotContain("shown", Printed(() => { Die(); Do("press revive_Btn"); }));
@@ -409,7 +399,7 @@ public class PlayingTests : GameTest
     [Fact]
     public void Ads_RewardedFromChartboostWhenUnityAdsEmpty_ButtonsHiddenWhenNoneFills()
     {
-        LaunchWith(ui => ui.unityAds_Manager.hasFill = false);
+        Launch(ui => ui.unityAds_Manager.hasFill = false);
         StartRun();
         Die();
         ui.chartboost_Manager.hasFill = false;
