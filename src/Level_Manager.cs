@@ -16,6 +16,7 @@ public class Level_Manager : MonoBehaviour
     public int                  chunksAhead;
 
     private GameController      gameController;
+    private Ui_Manager          ui_Manager;
     private Queue<Obstacle>     activeChunks = new Queue<Obstacle>();
     private int                 nextChunk;
     private float               lastZ;
@@ -25,6 +26,7 @@ public class Level_Manager : MonoBehaviour
     private void Awake() 
     {
         gameController          = GameObject.FindWithTag("GameController").GetComponent<GameController>();
+        ui_Manager              = GameObject.FindWithTag("Ui_Manager").GetComponent<Ui_Manager>();
         lastZ                   = transform.position.z;
     }
 
@@ -63,6 +65,13 @@ public class Level_Manager : MonoBehaviour
 
         // A chunk without the ball's colour is passed through its gap, not by colour.
         if (!_chunk.dontIncludePlayerColor) activeChunks.Enqueue(_chunk);
+
+        // The ball has taken a new colour since a gap ahead of it came, so that gap is coloured again.
+        float _ballZ            = ui_Manager.playerMovement.transform.position.z;
+        for (int i = 0; i < chunks.Length; i++)
+        {
+            if (chunks[i].dontIncludePlayerColor && chunks[i].gameObject.activeSelf && chunks[i].transform.position.z > _ballZ) chunks[i].SetObstacleColors(false);
+        }
     }
 
     public CustomColor DequeuActiveChunk ()

@@ -140,20 +140,24 @@ public class PlayingTests : GameTest
     {
         Launch();
         StartRun();
-        Ball.unbeatable = true; // the debug flag takes the ball to the fourth ring, the gap
-        Until(() => ui.Score == 3);
-        Ball.unbeatable = false;
-        Obstacle gap = Ring(), next = ui.level_Manager.chunks[6];
-        Assert.True(gap.dontIncludePlayerColor);
-        Assert.False(next.gameObject.activeSelf);
-        Roll(Aim.Gap);
-        Wait(0.3f);
-        Assert.True(Ball.mesh.activeSelf && next.gameObject.activeSelf);
-        Assert.Equal(3, ui.Score);
-        Assert.Equal(gap.transform.position.z + 36, next.transform.position.z);
-        Assert.True(gap.transform.localScale.x < 1);
-        Wait(0.5f);
-        Assert.False(gap.gameObject.activeSelf);
+        for (int lap = 0; lap < 4; lap++)
+        {
+            Ball.unbeatable = true; // the debug flag takes the ball on to the gap, the fourth ring of each seven (six that score)
+            Until(() => ui.Score == 3 + 6 * lap);
+            Ball.unbeatable = false;
+            Obstacle gap = Ring(), next = ui.level_Manager.chunks[6];
+            Assert.True(gap.dontIncludePlayerColor);
+            Assert.False(next.gameObject.activeSelf);
+            Assert.DoesNotContain(Ball.myColor.colorString, gap.transform.GetChild(0).GetComponentsInChildren<MeshRenderer>().Select(p => p.name));
+            Roll(Aim.Gap);
+            Wait(0.3f);
+            Assert.True(Ball.mesh.activeSelf && next.gameObject.activeSelf);
+            Assert.Equal(3 + 6 * lap, ui.Score);
+            Assert.Equal(gap.transform.position.z + 36, next.transform.position.z);
+            Assert.True(gap.transform.localScale.x < 1);
+            Wait(0.5f);
+            Assert.False(gap.gameObject.activeSelf);
+        }
     }
 
     [Fact]
