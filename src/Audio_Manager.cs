@@ -147,6 +147,10 @@ public class Audio_Manager : MonoBehaviour
     public void IntenseMusic ()
     {
         didChangeMusic = true;
+
+        // As in LightMusic: a crossfade back to light still running must not stop the intense track.
+        LightMusic_Audio.DOKill();
+        IntenseMusic_Audio.DOKill();
         SwitchBackgroundMusic(LightMusic_Audio, IntenseMusic_Audio);
     }
 

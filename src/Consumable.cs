@@ -11,13 +11,12 @@ public class Consumable : MonoBehaviour
 
     private void Awake()
     {
+        thisGO                      = gameObject;
         thisTR                      = transform;
     }
 
     private void Update() 
     {
-        // Assigned every frame, so thisGO is set before any trigger can use it.
-        thisGO                      = gameObject;
         thisTR.Rotate(thisTR.up * speed * Time.deltaTime);
     }
 

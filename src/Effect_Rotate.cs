@@ -34,13 +34,16 @@ public class Effect_Rotate : MonoBehaviour {
 
     private void Start()
     {
+        // Keeps the direction OnEnable picked on the first activation.
+        float direction = speed < 0 ? -1 : 1;
         CalculateSpeed();
+        speed *= direction;
     }
 
     private void OnEnable()
     {
         // Rerolled on each enable so reused obstacles pick up the current score; a direction flip
-        // happens only here, so Start's recalculation leaves speed positive.
+        // happens only here, and Start's recalculation keeps it.
         CalculateSpeed();
 
         if (canInverseSpeed)

@@ -28,6 +28,7 @@ public class ShopMovement : MonoBehaviour
         startPos                = thisTR.position;
         // Moved back by targetX first, so the yoyo tween swings the mesh across the whole range.
         mesh_tr.position        = new Vector3(mesh_tr.position.x - targetX, mesh_tr.position.y, mesh_tr.position.z);
+        lastX                   = mesh_tr.position.x;
         mesh_tr.DOLocalMoveX(targetX, targetTime, false).SetLoops(-1, LoopType.Yoyo).SetEase(ease);
     }
 

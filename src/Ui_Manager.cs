@@ -413,8 +413,7 @@ public class Ui_Manager : MonoBehaviour
     {
         switch (_buttonPressed)
         {
-            // Every choice turns the prompt off. The prompt is never shown again once any button
-            // is pressed.
+            // Rate App and No,Thanks turn the prompt off for good; Later leaves it on for a later round.
             case "Rate App":
                 PlayerPrefs_Settings.SaveCanShowRatePopUp(false);
                 Rate();
@@ -423,7 +422,7 @@ public class Ui_Manager : MonoBehaviour
                 PlayerPrefs_Settings.SaveCanShowRatePopUp(false);
                 break;
             case "Later":
-                PlayerPrefs_Settings.SaveCanShowRatePopUp(false);
+                PlayerPrefs_Settings.SaveCanShowRatePopUp(true);
                 break;
         }
     }
