@@ -39,7 +39,6 @@ public class ColorChanger : MonoBehaviour
         emissionModule.rateOverTime = startEmission;
         colorModule.color           = new ParticleSystem.MinMaxGradient(_tempColor.colorValue_Gradient, _tempColor.colorValue);
         thisMesh.material.SetColor("_EmissionColor", _tempColor.colorValue);
-        emissionModule.rateOverTime = startEmission;
     }
 
     private void OnTriggerEnter (Collider other)

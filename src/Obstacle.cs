@@ -81,7 +81,7 @@ public class Obstacle : MonoBehaviour
         SetDeActivationCollider(true);
 
         // Undoes the shrink from the default close animation before the pooled object is reused.
-        thisTR.transform.localScale = new Vector3(1, 1, 1);
+        thisTR.localScale = new Vector3(1, 1, 1);
 
         // Player colour is not kept on enable, so every part gets a colour other than the player's
         // current one.
@@ -225,7 +225,7 @@ public class Obstacle : MonoBehaviour
                 {
                     // Parts left of centre move 3 units further left and the rest 3 units right,
                     // sliding apart away from the middle.
-                    change = (-3);
+                    change = -3;
                 }
                 else
                 {

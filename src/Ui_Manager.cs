@@ -827,7 +827,7 @@ public class Ui_Manager : MonoBehaviour
             }
 
             // Instantiate Button.
-            GameObject TempGO = Instantiate(shop_Gui.btn1_Row1.gameObject) as GameObject;
+            GameObject TempGO = Instantiate(shop_Gui.btn1_Row1.gameObject);
             // The button is re-parented while keeping its world position. Its local size and
             // position are then overwritten below.
             TempGO.transform.SetParent(shop_Gui.scrollView.transform, true);// Make it as a child of scrollView to use unity mask.
@@ -989,13 +989,13 @@ public class Ui_Manager : MonoBehaviour
             PlayersSetUp tempPlayer = playerPrefs_Players.Players_SetUp[i];
 
             // Instantiate "game" mesh.
-            GameObject TempPlayer = Instantiate(tempPlayer.player) as GameObject;
+            GameObject TempPlayer = Instantiate(tempPlayer.player);
             TempPlayer.transform.SetParent(PlayersParent.transform);
             TempPlayer.name = tempPlayer.columnName;
             TempPlayer.SetActive(false);
 
             // Instantiate "shop" mesh.
-            GameObject TempShopPlayer = Instantiate(tempPlayer.player) as GameObject;
+            GameObject TempShopPlayer = Instantiate(tempPlayer.player);
             TempShopPlayer.transform.SetParent(shop_Gui.shopMesh.transform);
             TempShopPlayer.transform.localPosition = new Vector3(0f, 0f, 0f);
             TempShopPlayer.name = tempPlayer.columnName + "Shop";
