@@ -83,9 +83,9 @@ public class ColorManager : MonoBehaviour
 
         // Palette of 6 with amount 3: one entry is already removed, so 6 - 4 = 2 more are removed,
         // leaving 3. amount must not exceed length - 1.
-        int length = (this.length - (amount + 1));
+        int removeCount = length - (amount + 1);
 
-        for (int i = 0; i < length; i++)
+        for (int i = 0; i < removeCount; i++)
         {
             colorList.RemoveAt(Random.Range(0, colorList.Count));
         }

@@ -778,7 +778,7 @@ public class Ui_Manager : MonoBehaviour
         // This counts the rows beyond the first, which is ceil(n/3) - 1. For 7 players: 7/3 = 2
         // extra rows. For 6 players: 6/3 = 2, minus 1 gives 1 extra row. For 0 players the result
         // is -1, so no rows are added.
-        if (playersCount % 3 == 0)// just need extra row when there is 1 or 2 more hat than row
+        if (playersCount % 3 == 0)
         {
             extraRowsCount--;
         }
@@ -871,7 +871,7 @@ public class Ui_Manager : MonoBehaviour
             Image playerImg = ShopButton.GetComponentsInChildren<Transform>(true)[1].gameObject.GetComponent<Image>();
             GameObject selectedGO = ShopButton.GetComponentsInChildren<Transform>(true)[2].gameObject;
             GameObject unlockGO = ShopButton.GetComponentsInChildren<Transform>(true)[4].gameObject;
-            Text hatPriceTxt = ShopButton.GetComponentsInChildren<Transform>(true)[6].gameObject.GetComponent<Text>();
+            Text priceTxt = ShopButton.GetComponentsInChildren<Transform>(true)[6].gameObject.GetComponent<Text>();
 
             // Add selected GO to list
             SelectedGOs.Add(selectedGO);
@@ -895,7 +895,7 @@ public class Ui_Manager : MonoBehaviour
             }
 
             // Set up price.
-            hatPriceTxt.text = "" + temp.price;
+            priceTxt.text = "" + temp.price;
         }
     }
 
@@ -1582,11 +1582,11 @@ public class Ui_Manager : MonoBehaviour
         if (roundsCounter >= roundsAds || Time.time - lastTimeInterstitial >= timeBetweenInterstitial)
         {
             // Check If Chartboost Intersitial is available
-            bool hasChartboostRW = chartboost_Manager.HasInterstitial();
+            bool hasChartboostInterstitial = chartboost_Manager.HasInterstitial();
             // Check If Admob Intersitial is available
-            bool hasAdmobRW = admob_Manager.HasInterstitial();
+            bool hasAdmobInterstitial = admob_Manager.HasInterstitial();
             // First try to show Chartboost Intersitial
-            if (hasChartboostRW)
+            if (hasChartboostInterstitial)
             {
                 chartboost_Manager.ShowInterstitial();
                 roundsCounter = 0; // Reset counter.
@@ -1594,7 +1594,7 @@ public class Ui_Manager : MonoBehaviour
                 isAdmobIntersitial = false;
             }
             // Second try to show Admob Intersitial
-            else if (hasAdmobRW)
+            else if (hasAdmobInterstitial)
             {
                 admob_Manager.ShowInterstitial();
                 roundsCounter = 0; // Reset counter.
