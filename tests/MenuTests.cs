@@ -1,4 +1,4 @@
-// Jobs 13-24 of jobs.md and their branches, played through the example's scene and commands.
+// Game over's coin video, rate prompt and share, then settings, shop, store, game services, cross promotion and the back key, played through the example's scene and commands; then their branches.
 using System.IO;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Jobs 1 to 12 (Playing), played through the example's scene and commands; then the branches they rest on.
+// Playing: launch, the run, rings, gaps, coins, music, pause, game over, revive and ads, played through the example's scene and commands; then the branches they rest on.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -59,7 +59,7 @@ public class PlayingTests : GameTest
         Wait(1.5f);
     }
 
-    // ---------------------------------------------------------------- jobs 1 to 12
+    // ---------------------------------------------------------------- playing
 
     [Fact]
     public void Launch_ShowsMenuWithSavedBallAndSettings()

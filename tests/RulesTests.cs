@@ -1,4 +1,4 @@
-// The rules the jobs rest on (end of jobs.md), on the built and loaded scene's components.
+// The rules the game rests on, on the built and loaded scene's components.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
