@@ -138,9 +138,6 @@ public class Audio_Manager : MonoBehaviour
         if (!didChangeMusic) return;
         didChangeMusic = false;
 
-        // Stops any crossfade still running so two fades do not act on the same source at once.
-        LightMusic_Audio.DOKill();
-        IntenseMusic_Audio.DOKill();
         SwitchBackgroundMusic(IntenseMusic_Audio, LightMusic_Audio);
     }
 
@@ -148,14 +145,15 @@ public class Audio_Manager : MonoBehaviour
     {
         didChangeMusic = true;
 
-        // As in LightMusic: a crossfade back to light still running must not stop the intense track.
-        LightMusic_Audio.DOKill();
-        IntenseMusic_Audio.DOKill();
         SwitchBackgroundMusic(LightMusic_Audio, IntenseMusic_Audio);
     }
 
     private void SwitchBackgroundMusic (AudioSource from, AudioSource to)
     {
+        // Stops any crossfade still running so two fades do not act on the same source at once.
+        from.DOKill();
+        to.DOKill();
+
         // The new track starts at the old track's play position, so the music keeps its beat
         // through the change.
         to.time     = from.time;
